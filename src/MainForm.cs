@@ -320,16 +320,16 @@ namespace SmartMilleBornes
 		Color humanBackColor	= Color.FromArgb(0, 88, 37);
 
 		// Table colors
-		Color compTableColor	= Color.FromArgb(16225308);
-		Color humanTableColor	= Color.FromArgb(3716425);
+		Color compTableColor	= Color.FromArgb(255, Color.FromArgb(16225308));
+		Color humanTableColor	= Color.FromArgb(255, Color.FromArgb(3716425));
 		#endregion
 		
 		#region Constructor
 		public MainForm()
 		{
-			InitializeConstants();
 			InitializeComponent();
-			path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar;
+			InitializeConstants();
+			path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + Path.DirectorySeparatorChar;
 
 			string optLocale = null;
 			maxPoints = 5000;
@@ -769,6 +769,8 @@ namespace SmartMilleBornes
 			// Form1_Load closes it after a three-second pause.
 			Thread wth = new Thread(new ThreadStart(StartSplash));
 			wth.Start();			
+			// Mono's drawing is not thread-safe, so the main window is built once the splash shows.
+			do { Thread.Sleep(100); } while (splash == null || !splash.Visible);
 			Application.Run(new MainForm());
 		}
 		
