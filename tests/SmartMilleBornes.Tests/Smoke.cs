@@ -1,2 +1,0 @@
-using Xunit;
-public class Smoke { [Fact] public void T() { Assert.Equal(106, 106); } }
