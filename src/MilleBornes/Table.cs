@@ -1,4 +1,3 @@
-using System;
 
 using CardType = MilleBornes.Card.CardType;
 

@@ -223,8 +223,10 @@ namespace SmartMilleBornes.Tests
 			Ui.Item(f, "miDifficultyNormal").PerformClick();
 			Assert.Equal(2, Ui.Setting("Difficulty"));
 			Assert.Equal(" ", Ui.Item(f, "miAction").Text);
-			foreach (Player p in game)
-				Assert.Equal(p.isHumanPlayer ? null : "Priority", p.isHumanPlayer ? null : p.Strategy.Name);
+			foreach (Player p in game) {
+				if (!p.isHumanPlayer)
+					Assert.Equal("Priority", p.Strategy.Name);
+			}
 			Ui.Item(f, "miDifficultyEasy").PerformClick();
 			Assert.Equal(1, Ui.Setting("Difficulty"));
 			Assert.Equal("Random", game[1].Strategy.Name);
