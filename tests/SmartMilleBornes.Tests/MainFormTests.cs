@@ -27,6 +27,8 @@ namespace SmartMilleBornes.Tests
 		public void StartShowsTheSplashThenTheMainWindowAndExitEndsIt()
 		{
 			System.Reflection.FieldInfo splash = typeof(MainForm).GetField("splash", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			// Mono opens the display once a process; here, as in the other tests, not on the splash's thread.
+			new Control().Dispose();
 			Thread main = new Thread(delegate() { typeof(MainForm).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null); });
 			main.Start();
 			bool splashSeen = false;
@@ -83,7 +85,7 @@ namespace SmartMilleBornes.Tests
 			Ui.Key(f, Keys.Return);
 			Assert.Equal("1 REMEDY_CARD_ROLL CARD_DECISION_REMEDY", moves[0]);
 			Assert.Equal(1, game.TurnPlayer);
-			Assert.True(moves.Count >= 4);
+			Assert.StartsWith("2 ", moves[1]);
 		}
 
 		[Fact]
