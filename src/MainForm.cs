@@ -533,14 +533,14 @@ namespace SmartMilleBornes
 			playersImage.Dispose();
 			playersImageStream.Close();
 			
-			// The road bitmap exists only when isShowRoad was set at load time.
+			// The road and cars bitmaps exist only when isShowRoad was set at load time.
 			if (roadImage != null) {
 				roadImage.Dispose();
 				roadImageStream.Close();
-			}
 
-			carsImage.Dispose();
-			carsImageStream.Close();
+				carsImage.Dispose();
+				carsImageStream.Close();
+			}
 			
 			_Release();
 			base.Dispose( disposing );
@@ -881,7 +881,9 @@ namespace SmartMilleBornes
 			Graphics buffGraph = Graphics.FromImage(buffImg);
 			
 			// hardcoded image colors
-			buffGraph.FillRectangle(new SolidBrush(foreColor), 0, 0, buffImg.Width, buffImg.Height);
+			using (SolidBrush sb = new SolidBrush(foreColor)) {
+				buffGraph.FillRectangle(sb, 0, 0, buffImg.Width, buffImg.Height);
+			}
 			
 			imgAttr = new ImageAttributes();
 			imgAttr.SetColorKey(Color.White, Color.White);
@@ -905,9 +907,13 @@ namespace SmartMilleBornes
 			imgAttr2.SetColorKey(Color.Black, Color.Black);
 			
 			Rectangle rectFinal = new Rectangle(x, y, DIGITAL_WIDTHx4, DIGITAL_HEIGHT);
-			g.FillRectangle(new SolidBrush(backColor), rectFinal);
+			using (SolidBrush sb = new SolidBrush(backColor)) {
+				g.FillRectangle(sb, rectFinal);
+			}
 			g.DrawImage(buffImg, rectFinal, 0, 0, buffImg.Width, buffImg.Height, GraphicsUnit.Pixel, imgAttr2);
 			
+			imgAttr.Dispose();
+			imgAttr2.Dispose();
 			buffGraph.Dispose();
 			buffImg.Dispose();
 		}
@@ -1066,6 +1072,7 @@ namespace SmartMilleBornes
 			Pen p = new Pen(Color.Black);
 			g.DrawLine(p, x + 2, y + 2, x + CARD_WIDTH - 2, y + CARD_HEIGHT - 2);
 			g.DrawLine(p, x + CARD_WIDTH  - 2, y + 2, x + 2, y + CARD_HEIGHT - 2);
+			p.Dispose();
 		}
 		
 		private void DrawSafetyState(Graphics g, int x, int y, bool state, MilleBornes.Card.CardType ct)
@@ -1122,7 +1129,7 @@ namespace SmartMilleBornes
 			
 			if (isShowRoad) {
 				if (isLandscape) {
-					int X = WORKAREA_WIDTH + (this.ClientSize.Width - WORKAREA_WIDTH) / 2;
+					int X = X00 + WORKAREA_WIDTH;
 					gImg.DrawImage(roadImage, X, 0);
 					_DrawCars(X, 0);
 				} else {
@@ -1251,6 +1258,7 @@ namespace SmartMilleBornes
 			// CARD_HEIGHT + 1), matching the one-pixel offset of selX and selY.
 			Rectangle selRect = new Rectangle(selX, selY, CARD_WIDTH+1, MESSAGE_H+18);
 			gImg.DrawRectangle(selectedPen, selRect);
+			selectedPen.Dispose();
 			if (Human.IsDropCard) {
 				DrawInvalidCard(gImg, selX, selY);
 			}

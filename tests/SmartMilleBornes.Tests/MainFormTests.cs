@@ -311,6 +311,12 @@ namespace SmartMilleBornes.Tests
 				Assert.Equal(before - 200 * 209 / 5000, HumanCarX(f));
 				f.Close();
 			}
+			// A screen no larger than the work area loads no road or cars, and still closes.
+			MainForm square = Ui.NewForm();
+			typeof(MainForm).GetField("isShowRoad", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(square, false);
+			square.Show();
+			square.Close();
+			Assert.True(square.IsDisposed);
 		}
 
 		/// <summary>
