@@ -103,10 +103,10 @@ namespace SmartMilleBornes
 		private System.Windows.Forms.Timer timer1;
 		private System.Windows.Forms.MenuItem miMenu;
 		private System.Windows.Forms.MenuItem miLanguage;
-		private System.Windows.Forms.MenuItem miAboutEsperanto;
+		private System.Windows.Forms.MenuItem miAbout;
 		private System.Windows.Forms.MenuItem miRegularo;
-		private System.Windows.Forms.MenuItem miH2;
-		private System.Windows.Forms.MenuItem miH3;
+		private System.Windows.Forms.MenuItem miSeparator1;
+		private System.Windows.Forms.MenuItem miSeparator2;
 		private System.Windows.Forms.MenuItem miEsperanto;
 		private System.Windows.Forms.MenuItem miNewGame2;
 		private System.Windows.Forms.MenuItem miNewGame3;
@@ -556,7 +556,7 @@ namespace SmartMilleBornes
 			this.miNewGame4 = new System.Windows.Forms.MenuItem();
 			this.miNewGame3 = new System.Windows.Forms.MenuItem();
 			this.miNewGame2 = new System.Windows.Forms.MenuItem();
-			this.miH2 = new System.Windows.Forms.MenuItem();
+			this.miSeparator1 = new System.Windows.Forms.MenuItem();
 			this.miOptions = new System.Windows.Forms.MenuItem();
 			this.miLanguage = new System.Windows.Forms.MenuItem();
 			this.miEsperanto = new System.Windows.Forms.MenuItem();
@@ -573,9 +573,9 @@ namespace SmartMilleBornes
 			this.miAnimationSlow = new System.Windows.Forms.MenuItem();
 			this.miAnimationNormal = new System.Windows.Forms.MenuItem();
 			this.miAnimationFast = new System.Windows.Forms.MenuItem();
-			this.miH3 = new System.Windows.Forms.MenuItem();
+			this.miSeparator2 = new System.Windows.Forms.MenuItem();
 			this.miRegularo = new System.Windows.Forms.MenuItem();
-			this.miAboutEsperanto = new System.Windows.Forms.MenuItem();
+			this.miAbout = new System.Windows.Forms.MenuItem();
 			this.miExit = new System.Windows.Forms.MenuItem();
 			this.timer1 = new System.Windows.Forms.Timer();
 			this.miEnglish = new System.Windows.Forms.MenuItem();
@@ -594,12 +594,12 @@ namespace SmartMilleBornes
 			// Menu del programma
 			this.miMenu.MenuItems.Add(this.miNewNormalGame);
 			this.miMenu.MenuItems.Add(this.miNewGame);
-			this.miMenu.MenuItems.Add(this.miH2);
+			this.miMenu.MenuItems.Add(this.miSeparator1);
 			this.miMenu.MenuItems.Add(this.miOptions);
-			this.miMenu.MenuItems.Add(this.miH3);
+			this.miMenu.MenuItems.Add(this.miSeparator2);
 			this.miMenu.MenuItems.Add(this.miStatistics);
 			this.miMenu.MenuItems.Add(this.miRegularo);
-			this.miMenu.MenuItems.Add(this.miAboutEsperanto);
+			this.miMenu.MenuItems.Add(this.miAbout);
 			this.miMenu.MenuItems.Add(this.miExit);
 			
 			this.miMenu.Text = "Menu";
@@ -628,8 +628,8 @@ namespace SmartMilleBornes
 			this.miNewGame2.Text = "2 players";
 			this.miNewGame2.Click += new System.EventHandler(this.miNewGame2_Click);
 			
-			// miH2
-			this.miH2.Text = "-";
+			// miSeparator1
+			this.miSeparator1.Text = "-";
 			
 			// miOptions
 			this.miOptions.MenuItems.Add(this.miLanguage);
@@ -713,20 +713,20 @@ namespace SmartMilleBornes
 			this.miAnimationFast.Text = "Fast";
 			this.miAnimationFast.Click += new System.EventHandler(this.miAnimationFast_Click);
 			
-			// miH3
-			this.miH3.Text = "-";
+			// miSeparator2
+			this.miSeparator2.Text = "-";
 			
 			// miRegularo
 			this.miRegularo.Text = "Regularo";
 			this.miRegularo.Click += new System.EventHandler(this.miRegularo_Click);
 			
-			// miAboutEsperanto
-			this.miAboutEsperanto.Text = "About";
-			this.miAboutEsperanto.Click += new System.EventHandler(this.menuItem3_Click);
+			// miAbout
+			this.miAbout.Text = "About";
+			this.miAbout.Click += new System.EventHandler(this.miAbout_Click);
 			
 			// miExit
 			this.miExit.Text = "Exit";
-			this.miExit.Click += new System.EventHandler(this.menuItem7_Click);
+			this.miExit.Click += new System.EventHandler(this.miExit_Click);
 
 			// timer1
 			this.timer1.Enabled = true;
@@ -791,7 +791,7 @@ namespace SmartMilleBornes
 			}
 		}
 
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void miAbout_Click(object sender, System.EventArgs e)
 		{
 			using (AboutDlg diag = new AboutDlg())
 			{
@@ -1520,7 +1520,7 @@ namespace SmartMilleBornes
 			base.OnClosing(e);
 		}
 
-		private void menuItem7_Click(object sender, EventArgs e)
+		private void miExit_Click(object sender, EventArgs e)
 		{
 			Application.Exit();
 		}
@@ -1565,7 +1565,7 @@ namespace SmartMilleBornes
 			miDifficultyNormal.Text = Locale.Current.GetString("MENU_DIFFICULTY_NORMAL");
 			miDifficultyAverage.Text = Locale.Current.GetString("MENU_DIFFICULTY_AVERAGE");
 			
-			miAboutEsperanto.Text = Locale.Current.GetString("MENU_ABOUT");
+			miAbout.Text = Locale.Current.GetString("MENU_ABOUT");
 			miRegularo.Text = Locale.Current.GetString("MENU_RULES");
 			
 			miAnimationSpeed.Text = Locale.Current.GetString("MENU_ANIMATION_SPEED");

@@ -67,7 +67,7 @@ namespace SmartMilleBornes
 			// miOK
 			// 
 			this.miOK.Text = "OK";
-			this.miOK.Click += new System.EventHandler(this.menuItem1_Click);
+			this.miOK.Click += new System.EventHandler(this.miOK_Click);
 			// 
 			// miMenu
 			// 
@@ -77,7 +77,7 @@ namespace SmartMilleBornes
 			// miClearStats
 			// 
 			this.miClearStats.Text = "Clear Statistics";
-			this.miClearStats.Click += new System.EventHandler(this.menuItem3_Click);
+			this.miClearStats.Click += new System.EventHandler(this.miClearStats_Click);
 			// 
 			// lOverall
 			// 
@@ -184,7 +184,7 @@ namespace SmartMilleBornes
 		}
 		#endregion
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void miOK_Click(object sender, System.EventArgs e)
 		{
 			// Setting DialogResult closes the dialog when shown modally.
 			DialogResult = DialogResult.OK;
@@ -248,7 +248,7 @@ namespace SmartMilleBornes
 
 		#endregion
 
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void miClearStats_Click(object sender, System.EventArgs e)
 		{
 			RegistryKey rkSoftware = Registry.CurrentUser.CreateSubKey("Software");
 			RegistryKey rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");

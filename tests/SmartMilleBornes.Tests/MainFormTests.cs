@@ -294,7 +294,7 @@ namespace SmartMilleBornes.Tests
 				version = Ui.Get<Label>(d, "lVersion").Text;
 				Ui.Item(d, "miOK").PerformClick();
 			});
-			Ui.Item(f, "miAboutEsperanto").PerformClick();
+			Ui.Item(f, "miAbout").PerformClick();
 			Assert.EndsWith("1.0.0.0", version);
 		}
 
