@@ -50,7 +50,7 @@ namespace SmartMilleBornes
 		
 		private const int H_HAND_DX = 3;
 		/// <summary>
-		/// Seven slots spaced CARD_WIDTH + 3 = 30 apart span 7 * 30 - 3 = 207 pixels.
+		/// Seven slots spaced CARD_WIDTH + H_HAND_DX = 30 apart span 7 * 30 - 3 = 207 pixels.
 		/// </summary>
 		private const int H_HAND_WIDTH = 207;
 		
@@ -877,7 +877,7 @@ namespace SmartMilleBornes
 			// add some 0 to get a 4 char string
 			String strDist = "0000" + distance.ToString();
 			
-			Bitmap buffImg = new Bitmap(4*DIGITAL_WIDTH, DIGITAL_HEIGHT);
+			Bitmap buffImg = new Bitmap(DIGITAL_WIDTHx4, DIGITAL_HEIGHT);
 			Graphics buffGraph = Graphics.FromImage(buffImg);
 			
 			// hardcoded image colors
@@ -1012,9 +1012,9 @@ namespace SmartMilleBornes
 				y += Sy;
 				ddist--;
 				
-				// The pause per frame is MoveSpeedSlow (10 ms) at every speed setting; the chosen
-				// speed only changes the step length.
-				Thread.Sleep(MoveSpeedSlow);
+				// The pause per frame is 10 ms at every speed setting; the chosen speed only changes
+				// the step length.
+				Thread.Sleep(10);
 			}
 		}
 		
@@ -1079,9 +1079,9 @@ namespace SmartMilleBornes
 		{
 			if (state) {
 				// GetCardRect(19) is cell row 3, column 4, at (108, 108). The small safety icons
-				// are taken from it as a 2 x 2 grid, indexed from card type 15 upward.
-				Rectangle rect = GetCardRect(MESSAGE_H);
-				int num = (int)ct - 15;
+				// are taken from it as a 2 x 2 grid, indexed from the first safety card type upward.
+				Rectangle rect = GetCardRect(19);
+				int num = ct - CardType.SAFETY_CARD_DRIVING_ACE;
 				int row = num/2;
 				int col = num - 2*row;
 				Rectangle rectFinal = new Rectangle(x, y, CARD_SMALL_SAFETY_WIDTH, CARD_SMALL_SAFETY_HEIGHT);
@@ -1248,15 +1248,15 @@ namespace SmartMilleBornes
 			for (int slot = 0; slot < humanHandArray.Length; slot++) {
 				MilleBornes.Card handCard = humanHandArray[slot];
 				if (handCard != null) {
-					DrawCard(gImg, H_HAND_X + slot * (CARD_WIDTH + 3), H_HAND_Y, handCard);
+					DrawCard(gImg, H_HAND_X + slot * (CARD_WIDTH + H_HAND_DX), H_HAND_Y, handCard);
 				}
 			}
 			Pen selectedPen = new Pen(selectedColor, 2.0f);
-			int selX = H_HAND_X - 1 + Human.SelectedCard * (CARD_WIDTH + 3);
+			int selX = H_HAND_X - 1 + Human.SelectedCard * (CARD_WIDTH + H_HAND_DX);
 			int selY = H_HAND_Y - 1;
-			// The frame is one pixel larger than a card each way (MESSAGE_H + 18 = 37 =
-			// CARD_HEIGHT + 1), matching the one-pixel offset of selX and selY.
-			Rectangle selRect = new Rectangle(selX, selY, CARD_WIDTH+1, MESSAGE_H+18);
+			// The frame is one pixel larger than a card each way, matching the one-pixel offset of
+			// selX and selY.
+			Rectangle selRect = new Rectangle(selX, selY, CARD_WIDTH+1, CARD_HEIGHT+1);
 			gImg.DrawRectangle(selectedPen, selRect);
 			selectedPen.Dispose();
 			if (Human.IsDropCard) {
@@ -1409,7 +1409,7 @@ namespace SmartMilleBornes
 			// 3's position.
 			if (p.isHumanPlayer) {
 				// human hand card position
-				x0 = H_HAND_X + Human.SelectedCard * (CARD_WIDTH + 3);
+				x0 = H_HAND_X + Human.SelectedCard * (CARD_WIDTH + H_HAND_DX);
 				y0 = H_HAND_Y;
 			} else if (p.Team == 1) {
 				// partner avatar
