@@ -65,13 +65,12 @@ namespace SmartMilleBornes
 		private const int DIGITAL_HEIGHT = 15;
 		
 		/// <summary>
-		/// These evaluate to 10, 20 and 30. The registry stores these integers as AnimSpeed, and
-		/// the constructor's switch matches them exactly. ApplyAnimSpeed scales them by 0.1 to a
-		/// base step of 1, 2 or 3 pixels.
+		/// The registry stores these integers as AnimSpeed, and the constructor's switch matches
+		/// them exactly. ApplyAnimSpeed scales them by 0.1 to a base step of 1, 2 or 3 pixels.
 		/// </summary>
-		private const int MoveSpeedSlow = (int)(0.1f*100);
-		private const int MoveSpeedNormal = (int)(0.1f*200);
-		private const int MoveSpeedFast = (int)(0.1f*300);
+		private const int MoveSpeedSlow = 10;
+		private const int MoveSpeedNormal = 20;
+		private const int MoveSpeedFast = 30;
 		private System.Windows.Forms.MainMenu mainMenu1;
 		
 		// digitals bitmap
@@ -320,8 +319,8 @@ namespace SmartMilleBornes
 		Color humanBackColor	= Color.FromArgb(0, 88, 37);
 
 		// Table colors
-		Color compTableColor	= Color.FromArgb(255, Color.FromArgb(16225308));
-		Color humanTableColor	= Color.FromArgb(255, Color.FromArgb(3716425));
+		Color compTableColor	= Color.FromArgb(247, 148, 28);
+		Color humanTableColor	= Color.FromArgb(56, 181, 73);
 		#endregion
 		
 		#region Constructor
@@ -934,9 +933,9 @@ namespace SmartMilleBornes
 			SolidBrush srcBrush = new SolidBrush(Color.Magenta);
 			Rectangle rect0 = new Rectangle(x0, y0, CARD_WIDTH, CARD_HEIGHT);
 			
-			float x = (float)x0;
-			float y = (float)y0;
-			float dist = (float)Math.Sqrt((Math.Pow(x0-x1, 2)+Math.Pow(y0-y1, 2)));
+			float x = x0;
+			float y = y0;
+			float dist = (float)Math.Sqrt(Math.Pow(x0-x1, 2)+Math.Pow(y0-y1, 2));
 			// When start and end coincide, dist is 0 and dy and dx become NaN. That does no harm:
 			// ddist is then 0, so the loop's only frame snaps to the destination and never reads x
 			// or y.
@@ -1052,9 +1051,9 @@ namespace SmartMilleBornes
 		{
 			// The card sheet holds five cards per row. Card 7 is row 1, column 2, with its source
 			// at (54, 36).
-			int i = (int)Math.Floor((double)cardNum / 5);
-			int j = cardNum - (int)(5*i);
-			return new Rectangle(j*(CARD_WIDTH), i*(CARD_HEIGHT), CARD_WIDTH, CARD_HEIGHT);
+			int i = cardNum / 5;
+			int j = cardNum - 5*i;
+			return new Rectangle(j*CARD_WIDTH, i*CARD_HEIGHT, CARD_WIDTH, CARD_HEIGHT);
 		}
 		
 		private void DrawCard(Graphics g, int x, int y, MilleBornes.Card c)
@@ -1156,8 +1155,6 @@ namespace SmartMilleBornes
 
 		private void _DrawCars(int x, int y)
 		{
-			MilleBornes.Table TableOne = game.TableOne;
-			MilleBornes.Table TableTwo = game.TableTwo;
 			Rectangle rectH, rectC;
 			int x0, y0, x1, y1;
 			if (isLandscape) {
@@ -1227,7 +1224,6 @@ namespace SmartMilleBornes
 		private void _DrawHumanTable()
 		{
 			MilleBornes.Table TableOne = game.TableOne;
-			MilleBornes.Player HumanPlayer = game[0];
 			DrawCard		(gImg, H_BATTLE_X, H_BATTLE_Y, TableOne.BattleCard);
 			if (TableOne.isInvalidBattleCard) {
 				DrawInvalidCard(gImg, H_BATTLE_X, H_BATTLE_Y);
@@ -1244,7 +1240,7 @@ namespace SmartMilleBornes
 			DrawCard		(gImg, H_DISTANCE_X, H_DISTANCE_Y, TableOne.DistanceCard);
 			DrawDistance	(gImg, H_DISTANCE_INDICATOR_X, H_DISTANCE_INDICATOR_Y, TableOne.Distance, humanForeColor, humanBackColor);
 			
-			MilleBornes.Card[] humanHandArray = HumanPlayer.Hand;
+			MilleBornes.Card[] humanHandArray = Human.Hand;
 			for (int slot = 0; slot < humanHandArray.Length; slot++) {
 				MilleBornes.Card handCard = humanHandArray[slot];
 				if (handCard != null) {
@@ -1384,8 +1380,8 @@ namespace SmartMilleBornes
 			
 			// The totals are read before the next round starts. The track then adds each round's
 			// temporary score on top of them.
-			totalHScore = (int)game.TotalHumanScore;
-			totalCScore = (int)game.TotalCompScore;
+			totalHScore = game.TotalHumanScore;
+			totalCScore = game.TotalCompScore;
 			
 			OnUpdateGame();
 			
@@ -1599,7 +1595,7 @@ namespace SmartMilleBornes
 		private void checkSelectedLocale(MenuItem mi)
 		{
 			foreach (MenuItem menuIndex in miLanguage.MenuItems) {
-				menuIndex.Checked = (menuIndex == mi) ? true : false;
+				menuIndex.Checked = menuIndex == mi;
 			}
 		}
 		
