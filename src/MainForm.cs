@@ -405,29 +405,29 @@ namespace SmartMilleBornes
 		
 		private void LoadOptions(out string optLocale, out int optMaxPoints, out GameDifficulty optDifficulty, out int optAnimSpeed)
 		{
-			OpenNETCF.Win32.RegistryKey sw = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
-			OpenNETCF.Win32.RegistryKey tk = sw.OpenSubKey("SmartMilleBornes");
+			OpenNETCF.Win32.RegistryKey rkSoftware = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
+			OpenNETCF.Win32.RegistryKey rkMilleBornes = rkSoftware.OpenSubKey("SmartMilleBornes");
 			// On first run the key is created with default values.
-			if (tk == null) {
-				tk = sw.CreateSubKey("SmartMilleBornes");
-				tk.SetValue("Locale", "Default");
-				tk.SetValue("MaxPoints", 5000);
-				tk.SetValue("Difficulty", 1);
-				tk.SetValue("AnimSpeed", MoveSpeedNormal);
+			if (rkMilleBornes == null) {
+				rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");
+				rkMilleBornes.SetValue("Locale", "Default");
+				rkMilleBornes.SetValue("MaxPoints", 5000);
+				rkMilleBornes.SetValue("Difficulty", 1);
+				rkMilleBornes.SetValue("AnimSpeed", MoveSpeedNormal);
 			}
 
 			// Values are read through ToString and int.Parse, so both string and numeric registry
 			// data are accepted. "Default" means no explicit locale.
-			optLocale = tk.GetValue("Locale", "Default").ToString();
+			optLocale = rkMilleBornes.GetValue("Locale", "Default").ToString();
 			if (optLocale == "Default") {
 				optLocale = null;
 			}
-			optMaxPoints = int.Parse(tk.GetValue("MaxPoints", "5000").ToString());
-			optDifficulty = (GameDifficulty)int.Parse(tk.GetValue("Difficulty", 1).ToString());
-			optAnimSpeed = int.Parse(tk.GetValue("AnimSpeed", MoveSpeedNormal).ToString());
+			optMaxPoints = int.Parse(rkMilleBornes.GetValue("MaxPoints", "5000").ToString());
+			optDifficulty = (GameDifficulty)int.Parse(rkMilleBornes.GetValue("Difficulty", 1).ToString());
+			optAnimSpeed = int.Parse(rkMilleBornes.GetValue("AnimSpeed", MoveSpeedNormal).ToString());
 			
-			tk.Close();
-			sw.Close();
+			rkMilleBornes.Close();
+			rkSoftware.Close();
 		}
 
 		private void SaveOptions(string optLocale, int optMaxPoints, GameDifficulty optDifficulty, int optAnimSpeed)
@@ -441,44 +441,44 @@ namespace SmartMilleBornes
 		private void SaveOptionsLocale(string optLocale)
 		{
 			Locale.applyLocale(optLocale);
-			OpenNETCF.Win32.RegistryKey sw = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
-			OpenNETCF.Win32.RegistryKey tk = sw.CreateSubKey("SmartMilleBornes");
+			OpenNETCF.Win32.RegistryKey rkSoftware = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
+			OpenNETCF.Win32.RegistryKey rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");
 			if (optLocale == null) {
 				optLocale = "Default";
 			}
-			tk.SetValue("Locale", optLocale);
-			tk.Close();
-			sw.Close();
+			rkMilleBornes.SetValue("Locale", optLocale);
+			rkMilleBornes.Close();
+			rkSoftware.Close();
 		}
 		
 		private void SaveOptionsMaxPoints(int optMaxPoints)
 		{
-			OpenNETCF.Win32.RegistryKey sw = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
-			OpenNETCF.Win32.RegistryKey tk = sw.CreateSubKey("SmartMilleBornes");
-			tk.SetValue("MaxPoints", optMaxPoints);
-			tk.Close();
-			sw.Close();
+			OpenNETCF.Win32.RegistryKey rkSoftware = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
+			OpenNETCF.Win32.RegistryKey rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");
+			rkMilleBornes.SetValue("MaxPoints", optMaxPoints);
+			rkMilleBornes.Close();
+			rkSoftware.Close();
 		}
 		
 		private void SaveOptionsDifficulty(GameDifficulty optDifficulty)
 		{
 			ApplyDifficulty(optDifficulty, true);
-			OpenNETCF.Win32.RegistryKey sw = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
-			OpenNETCF.Win32.RegistryKey tk = sw.CreateSubKey("SmartMilleBornes");
-			tk.SetValue("Difficulty", (int)optDifficulty);
-			tk.Close();
-			sw.Close();
+			OpenNETCF.Win32.RegistryKey rkSoftware = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
+			OpenNETCF.Win32.RegistryKey rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");
+			rkMilleBornes.SetValue("Difficulty", (int)optDifficulty);
+			rkMilleBornes.Close();
+			rkSoftware.Close();
 		}
 		
 		private void SaveOptionsAnimSpeed(int optAnimSpeed)
 		{
 			ApplyAnimSpeed(optAnimSpeed);
 			
-			OpenNETCF.Win32.RegistryKey sw = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
-			OpenNETCF.Win32.RegistryKey tk = sw.CreateSubKey("SmartMilleBornes");
-			tk.SetValue("AnimSpeed", optAnimSpeed);
-			tk.Close();
-			sw.Close();
+			OpenNETCF.Win32.RegistryKey rkSoftware = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
+			OpenNETCF.Win32.RegistryKey rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");
+			rkMilleBornes.SetValue("AnimSpeed", optAnimSpeed);
+			rkMilleBornes.Close();
+			rkSoftware.Close();
 		}
 		
 		
@@ -945,14 +945,14 @@ namespace SmartMilleBornes
 			// Step length grows by one pixel for every full 50 pixels of travel, so long moves
 			// take larger steps. Example: MoveSpeed 2 over 120 pixels gives a step of 2 + 2 = 4
 			// and ddist = 30, so 31 frames are drawn.
-			float SSy = MoveSpeed + (float)Math.Floor(dist / 50.0f);
+			float step = MoveSpeed + (float)Math.Floor(dist / 50.0f);
 			
-			float Sx = SSy*dx;
-			float Sy = SSy*dy;
+			float Sx = step*dx;
+			float Sy = step*dy;
 			
 			Rectangle rect1;
 			
-			int ddist = (int)Math.Round(dist / SSy);
+			int ddist = (int)Math.Round(dist / step);
 			int xx = x0;
 			int yy = y0;
 			// Each frame composes the union of the previous and new card rectangles on a magenta
@@ -1331,8 +1331,8 @@ namespace SmartMilleBornes
 		public bool OnEndGame()
 		{
 			OnUpdateGame();
-			using (EndGameDialog EndGame = new EndGameDialog(this, game)) {
-				DialogResult dialogResult = EndGame.ShowDialog();
+			using (EndGameDialog diag = new EndGameDialog(this, game)) {
+				DialogResult dialogResult = diag.ShowDialog();
 				// Yes starts another round and keeps the totals. Any other result starts a fresh
 				// game with the same number of players. The method returns true in both cases.
 				if (dialogResult == DialogResult.Yes) {
@@ -1594,8 +1594,8 @@ namespace SmartMilleBornes
 
 		private void checkSelectedLocale(MenuItem mi)
 		{
-			foreach (MenuItem menuIndex in miLanguage.MenuItems) {
-				menuIndex.Checked = menuIndex == mi;
+			foreach (MenuItem tmi in miLanguage.MenuItems) {
+				tmi.Checked = tmi == mi;
 			}
 		}
 		
@@ -1675,31 +1675,31 @@ namespace SmartMilleBornes
 		#endregion
 		private void OnSaveWinStatistics(int humanScore, int compScore)
 		{
-			OpenNETCF.Win32.RegistryKey sw = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
-			OpenNETCF.Win32.RegistryKey tk = sw.CreateSubKey("SmartMilleBornes");
+			OpenNETCF.Win32.RegistryKey rkSoftware = OpenNETCF.Win32.Registry.CurrentUser.CreateSubKey("Software");
+			OpenNETCF.Win32.RegistryKey rkMilleBornes = rkSoftware.CreateSubKey("SmartMilleBornes");
 
 			// CompWin counter
-			int tCompWin = int.Parse(tk.GetValue("CompWin", "0").ToString());
+			int nCompWin = int.Parse(rkMilleBornes.GetValue("CompWin", "0").ToString());
 
 			// HumanWin counter
-			int tHumanWin = int.Parse(tk.GetValue("HumanWin", "0").ToString());
+			int nHumanWin = int.Parse(rkMilleBornes.GetValue("HumanWin", "0").ToString());
 			
 			// NobodyWin counter
-			int tNobodyWin = int.Parse(tk.GetValue("NobodyWin", "0").ToString());
+			int nNobodyWin = int.Parse(rkMilleBornes.GetValue("NobodyWin", "0").ToString());
 			
 			// increments winner or nobody counter
 			if (humanScore > compScore) {
-				tHumanWin++;
+				nHumanWin++;
 			} else if (compScore > humanScore) {
-				tCompWin++;
+				nCompWin++;
 			} else {
 				// Equal scores count as a win for nobody.
-				tNobodyWin++;
+				nNobodyWin++;
 			}
 			
-			tk.SetValue("CompWin", tCompWin);
-			tk.SetValue("HumanWin", tHumanWin);
-			tk.SetValue("NobodyWin", tNobodyWin);
+			rkMilleBornes.SetValue("CompWin", nCompWin);
+			rkMilleBornes.SetValue("HumanWin", nHumanWin);
+			rkMilleBornes.SetValue("NobodyWin", nNobodyWin);
 			
 			// strategies counter
 			string strategies = "";
@@ -1713,11 +1713,11 @@ namespace SmartMilleBornes
 			
 			// Each combination of computer strategies has its own counter. The key is their names
 			// joined with dots in player order, e.g. "Name1.Name2" for two computer players.
-			int t = int.Parse(tk.GetValue(strategies, "0").ToString());
-			tk.SetValue(strategies, ++t);
+			int t = int.Parse(rkMilleBornes.GetValue(strategies, "0").ToString());
+			rkMilleBornes.SetValue(strategies, ++t);
 			
-			tk.Close();
-			sw.Close();
+			rkMilleBornes.Close();
+			rkSoftware.Close();
 		}
 
 		private void miAnimationSlow_Click(object sender, System.EventArgs e)
