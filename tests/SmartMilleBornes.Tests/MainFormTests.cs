@@ -12,7 +12,7 @@ using CardDecision = MilleBornes.Player.CardDecision;
 namespace SmartMilleBornes.Tests
 {
 	/// <summary>
-	/// The jobs of the main window, through its menus, keys and handlers, under a display.
+	/// What the main window does, through its menus, keys and handlers, under a display.
 	/// </summary>
 	public class MainFormTests
 	{
